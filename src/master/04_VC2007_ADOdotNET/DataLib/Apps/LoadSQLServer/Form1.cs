@@ -326,7 +326,7 @@ namespace LoadSQLServer
 
 				if ( retValue )
 				{
-					SampleCreator creator2	= new SampleCreator(createDlg , (IDbCreator)creator);
+					SampleCreator creator2	= new SampleCreator(createDlg , creator);
 
 					// now create the sample objects
 					if ( creator2.CreateSamples() == false )
