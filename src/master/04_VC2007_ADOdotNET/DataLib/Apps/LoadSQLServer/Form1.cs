@@ -326,10 +326,10 @@ namespace LoadSQLServer
 
 				if ( retValue )
 				{
-					SampleCreator creator2	= new SampleCreator(createDlg , creator);
+					SampleCreator sampleCreator	= new SampleCreator(createDlg , creator);
 
 					// now create the sample objects
-					if ( creator2.CreateSamples() == false )
+					if ( sampleCreator.CreateSamples() == false )
 					{
 						createDlg.StatusText = "Finished (but there were errors)";
 						MessageBox.Show("At least one problem occured while creating sample database");
